@@ -27,7 +27,7 @@ namespace FileList
         // before the throw are kept and the rest are dropped silently.
         foreach (DirectoryInfo di in dirBase.GetDirectories())
         {
-          string dir = p_strBase + @"\" + di.Name;
+          string dir = p_strBase + Path.DirectorySeparatorChar + di.Name;
           FileAttributes attributes = File.GetAttributes(dir);
           // システムフォルダを除く
           if((attributes & FileAttributes.System) == 0)
@@ -57,7 +57,7 @@ namespace FileList
       {
         foreach (FileInfo fi in folder.GetFiles())
         {
-          string fl = p_strFolder + @"\" + fi.Name;
+          string fl = p_strFolder + Path.DirectorySeparatorChar + fi.Name;
           FileAttributes attributes = File.GetAttributes(fl);
           if((attributes & FileAttributes.System) == 0)
           {

@@ -589,7 +589,7 @@ namespace FileList
       if(strFolder.Length == 0)
       {
         strFolder = Directory.GetCurrentDirectory();
-        strSaveFile = strFolder + @"\" + strSaveFile;
+        strSaveFile = strFolder + Path.DirectorySeparatorChar + strSaveFile;
         textBoxSave.Text = strSaveFile;
       }
 
@@ -649,8 +649,8 @@ namespace FileList
       }
       
       // 検索開始フォルダの名称を決める(出力するファイル名につける)
-      int nIndexBase = strBaseFolder.LastIndexOf(@"\");
-      string strBaseFolderName =  strBaseFolder.Substring(nIndexBase + 1) + @"\";
+      int nIndexBase = strBaseFolder.LastIndexOf(Path.DirectorySeparatorChar);
+      string strBaseFolderName =  strBaseFolder.Substring(nIndexBase + 1) + Path.DirectorySeparatorChar;
 
       // ファイル名の取得
       createFileNameList(strBaseFolderName, strBaseFolder.Length, writeText);
@@ -703,7 +703,7 @@ namespace FileList
           return ;
         }
         
-        string strFolder = p_strFolder + @"\" + (string)folders[i];
+        string strFolder = p_strFolder + Path.DirectorySeparatorChar + (string)folders[i];
         // A parent is added before its children, so the list is in depth-first pre-order. This is
         // the order in which files are later output.
         m_listFolder.Add(strFolder);
@@ -772,7 +772,7 @@ namespace FileList
       // 1" skips the separator after the root.
       if(p_nBaseLength < nIndexFolder)
       {
-        strMiddleFolder = p_strFolder.Substring(p_nBaseLength + 1) + @"\";
+        strMiddleFolder = p_strFolder.Substring(p_nBaseLength + 1) + Path.DirectorySeparatorChar;
       }
       else
       {
