@@ -128,6 +128,32 @@ namespace FileList.Tests
     }
 
     [Fact]
+    public void ClosingWindowDuringUnattendedRunStillWritesList()
+    {
+      string strTree = MakeTree();
+      // 空のフォルダを増やして、閉じる操作が検索中に届くようにする (一覧は変わらない)
+      for (int i = 0; i < 1500; i++)
+      {
+        Directory.CreateDirectory(Path.Combine(strTree, "sub2", "empty" + i));
+      }
+      string strOut = Path.Combine(Path.GetDirectoryName(strTree), "out.txt");
+      Process process = StartProgram(Path.GetDirectoryName(strTree), "-l", strTree, strOut);
+      try
+      {
+        WaitWindow(process);
+        Xdotool("key alt+F4");
+        Assert.True(process.WaitForExit(c_nWaitMilliseconds), "the unattended run did not exit");
+        Assert.Equal(0, process.ExitCode);
+        AssertListing(strOut);
+      }
+      finally
+      {
+        Stop(process);
+        DeleteTree(strTree);
+      }
+    }
+
+    [Fact]
     public void WrongCommandLineShowsMessageThenExits()
     {
       string strTree = MakeTree();

@@ -217,6 +217,7 @@ namespace FileList
       this.Text = "FileListing";
       this.Load += new System.EventHandler(this.WinForm_Load);
       this.Activated += new System.EventHandler(this.WinForm_Activated);
+      this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.WinForm_FormClosing);
       this.ResumeLayout(false);
       this.PerformLayout();
 
@@ -356,6 +357,19 @@ namespace FileList
     }
 
     /// <summary>
+    /// 検索中 (終了ボタンが使えない間) はタイトルバーなどからも閉じない
+    /// </summary>
+    /// <param name="sender">sender</param>
+    /// <param name="e">e</param>
+    private void WinForm_FormClosing(object sender, FormClosingEventArgs e)
+    {
+      if(!buttonEnd.Enabled)
+      {
+        e.Cancel = true;
+      }
+    }
+
+    /// <summary>
     /// リストチェックボックスが押されたときの処理
     /// </summary>
     /// <param name="sender">sender</param>
@@ -452,10 +466,10 @@ namespace FileList
       SaveFileDialog saveFileDialog = new SaveFileDialog();
       
       // 保存ファイル初期設定
-      if(textBoxSave.Text.Length > 0)
+      if(textBoxSave.Text.Length > 0 && textBoxSave.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0)
       {
-        // GetDirectoryName returns empty for a bare file name. It throws on a path containing
-        // invalid characters.
+        // GetDirectoryName returns empty for a bare file name. A path containing invalid characters
+        // would make it throw, so such a name sets no initial folder.
         saveFileDialog.InitialDirectory = Path.GetDirectoryName(textBoxSave.Text);
       }
       saveFileDialog.FileName = "";
@@ -583,6 +597,13 @@ namespace FileList
         return true;
       }
 
+      // 使えない文字を含む名前はGetDirectoryNameが例外を出すので先に止める
+      if(strSaveFile.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+      {
+        MessageBox.Show(@"書き込みファイル名に使えない文字が含まれています。", "FileListing", MessageBoxButtons.OK);
+        return false;
+      }
+
       // 保存ファイルのフォルダが存在するかチェック
       string strFolder = Path.GetDirectoryName(strSaveFile);
       // フォルダを省略した場合は、カレントフォルダに設定
@@ -632,8 +653,8 @@ namespace FileList
       this.Invoke(new MethodInvoker(
                                     delegate(){
 				      m_progDialog.Show();
+				      this.UseWaitCursor = true;
                                     }));
-      Cursor.Current = Cursors.WaitCursor;
       
       // フォルダ名取得
       m_listFolder.Add(strBaseFolder);
@@ -662,10 +683,10 @@ namespace FileList
 
       this.Invoke(new MethodInvoker(
                                     delegate(){
-				      m_progDialog.Hide();
+				      m_progDialog.Dispose();
+				      this.UseWaitCursor = false;
                                     }));
       EnablePanelOperation(true);
-      Cursor.Current = Cursors.Default;
       
       // BeginInvoke queues the exit after this thread's last UI updates, so the worker does not
       // block waiting on a UI thread that is closing.
@@ -853,8 +874,8 @@ namespace FileList
         checkBoxSave.Enabled = p_fEnable;
 
         buttonStart.Enabled = p_fEnable;
-        // The end button is disabled as well, so the form cannot be closed by it while the worker
-        // thread is still writing.
+        // The end button is disabled as well, so the form cannot be closed by it (nor, through
+        // WinForm_FormClosing, by the title bar) while the worker thread is still writing.
         buttonEnd.Enabled = p_fEnable;
       }
     }
