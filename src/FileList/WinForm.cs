@@ -644,8 +644,8 @@ namespace FileList
     {
       // Reading the text boxes from the worker thread happens without Invoke. The panel is
       // disabled only after these reads.
-      string strBaseFolder = (string)textBoxFolderPath.Text;
-      string strSaveFile   = (string)textBoxSave.Text;
+      string strBaseFolder = textBoxFolderPath.Text;
+      string strSaveFile   = textBoxSave.Text;
 
       EnablePanelOperation(false);
       
