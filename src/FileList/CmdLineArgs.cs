@@ -82,8 +82,7 @@ namespace FileList
       }
     
       // 解析開始
-      bool fReturn = analyzeArgs();
-      return fReturn;
+      return analyzeArgs();
     }
 
         private bool analyzeArgs()
